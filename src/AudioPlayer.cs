@@ -39,9 +39,7 @@ public class AudioPlayer : MonoBehaviour {
     public static AudioPlayer Instance {
         get {
             if (instance == null) {
-                // Instantiate clones a freshly made GameObject, so an extra empty object is left
-                // in the scene alongside the host.
-                var go = Instantiate(new GameObject());
+                var go = new GameObject();
                 instance = go.AddComponent<AudioPlayer>();
             }
             return instance;

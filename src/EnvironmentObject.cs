@@ -114,6 +114,7 @@ public class EnvironmentObject : MonoBehaviour {
             {
                 this.transform.Rotate(new Vector3(0, -RotationIncrement, 0));
             }
+            PlayRotatedSound();
         }
 	}
 

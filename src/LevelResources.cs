@@ -52,6 +52,7 @@ public class LevelResources : MonoBehaviour {
     // Start is called before the first frame update
     void Start() {
         canvas = FindObjectOfType<Canvas>();
+        UpdateUIButtons();
 
         if(textObj != null) {
             textObj.text = string.Empty;

@@ -45,9 +45,8 @@ public class SignalSegment : MonoBehaviour
     public bool IsBlocked {
         get
         {
-            // Only the count decides the result. A blocker that has been destroyed but not removed
-            // still counts as blocking.
-            return blockers.Count != 0 || blockers.Any(x => x != null);
+            // A blocker that has been destroyed but not removed no longer counts as blocking.
+            return blockers.Count != 0 && blockers.Any(x => x != null);
         }
     }
 
@@ -96,10 +95,9 @@ public class SignalSegment : MonoBehaviour
         float SE = Mathf.Sqrt((ex - sx) * (ex - sx) + (ey - sy) * (ey - sy) + (ez - sz) * (ez - sz));
         float SP = Mathf.Sqrt((px - sx) * (px - sx) + (py - sy) * (py - sy) + (pz - sz) * (pz - sz));
         float PE = Mathf.Sqrt((ex - px) * (ex - px) + (ey - py) * (ey - py) + (ez - pz) * (ez - pz));
-        // This uses exact float equality, so only points that lie exactly on the segment pass,
-        // such as the endpoints or some axis-aligned cases. With S=(0,0,0), E=(2,0,0) and
-        // P=(1,0,0), SE is 2 and SP + PE is 1+1.
-        return SE == SP + PE;
+        // Compared approximately, so a point on a slanted segment passes despite float rounding.
+        // With S=(0,0,0), E=(2,0,0) and P=(1,0,0), SE is 2 and SP + PE is 1+1.
+        return Mathf.Approximately(SE, SP + PE);
     }
 
     /// <summary>
