@@ -61,10 +61,11 @@ namespace UnityEngine {
         /// <summary>Sends the enter messages for pairs that begin to overlap and the trigger exits for pairs that part.</summary>
         internal static void Step() {
             var all = Colliders();
+            var boxes = all.Select(c => c.Bounds).ToList();
             var now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < all.Count; i++) {
                 for (int j = i + 1; j < all.Count; j++) {
-                    var (a, b) = (all[i].Bounds, all[j].Bounds);
+                    var (a, b) = (boxes[i], boxes[j]);
                     if (Enumerable.Range(0, 3).All(k => a.min[k] < b.max[k] && b.min[k] < a.max[k])) {
                         now[(all[i], all[j])] = all[i].isTrigger || all[j].isTrigger;
                     }
