@@ -220,10 +220,18 @@ public class SignalSegment : MonoBehaviour
                 segmentPath.positionCount = firstPoints.Length;
                 segmentPath.SetPositions(firstPoints);
                 Debug.Log("Sppliting " + hitA.collider);
-                // The new tail segment is created without setting IsEmitting, so it is already not
-                // emitting and starts trimming its tail straight away.
+                // The new tail segment is created without setting IsEmitting. While this one is
+                // emitting, the tail part is the one still at the transmitter, so it takes over
+                // emitting and follows this one in the transmitter's list, and this head part starts
+                // trimming its tail.
                 var newSegment = Instantiate(LinePrototype, transform.parent).GetComponent<SignalSegment>();
                 newSegment.Initialize(Transmitter, secondPoints, secondDirections, emissionSpeed);
+                if (IsEmitting)
+                {
+                    Transmitter.signals.Insert(Transmitter.signals.IndexOf(this) + 1, newSegment);
+                    newSegment.IsEmitting = true;
+                    IsEmitting = false;
+                }
             }
         }
     }

@@ -66,12 +66,15 @@ public class JobTests {
         transmitter.StartTransmitting();
         Host.Run(1);
         Scenes.Fixed("Blocker", 3.5f, 0.5f, 0);
-        Host.Run(0.5f);
-        var first = transmitter.signals.Single().GetComponent<LineRenderer>();
+        Host.Frame();
+        var first = transmitter.signals[0].GetComponent<LineRenderer>();
         Assert.Equal(3.9f, first.GetPosition(first.positionCount - 1).x, 3);
-        var cut = Host.Objects.Select(g => g.GetComponent<SignalSegment>()).Single(s => s != null && s.gameObject != first.gameObject);
-        Assert.True(cut.IsBlocked);
+        Host.Run(0.5f);
+        Assert.True(first.GetPosition(first.positionCount - 1).x > 5);
+        var cut = transmitter.signals[1];
+        Assert.True(cut.IsBlocked && cut.IsEmitting);
         Assert.InRange(cut.HeadPosition.x, 3.1f, 3.2f);
+        Assert.Equal(0.5f, cut.GetComponent<LineRenderer>().GetPosition(1).x);
     }
 
     [Fact]
