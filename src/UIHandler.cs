@@ -25,11 +25,12 @@ public class UIHandler
     {
         get => selectedGameObject;
         // Replacing the selection destroys the old object only while it is unplaced; placed
-        // objects survive deselection. Setting null just clears the selection.
+        // objects survive deselection, and so does an object selected again. Setting null just
+        // clears the selection.
         set
         {
             //only unplaced objets get destroyed
-            if (selectedGameObject != null)
+            if (selectedGameObject != null && selectedGameObject != value)
             {
                 EnvironmentObject current = selectedGameObject.GetComponent<EnvironmentObject>();
                 if (current != null && !current.isPlaced)
