@@ -12,8 +12,14 @@ public class PackageTransceiver : MonoBehaviour {
     public float emitTime = 0.3f;
     public float interval = 1f;
 
+    private Coroutine waiting;
+
     public void OnEnable() {
-        StartCoroutine(WaitForInterval());
+        // Disabling does not stop the loop, so one left from before is stopped and never runs
+        // beside the new one.
+        if (waiting != null)
+            StopCoroutine(waiting);
+        waiting = StartCoroutine(WaitForInterval());
     }
 
     private IEnumerator WaitForInterval() {

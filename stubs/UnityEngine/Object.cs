@@ -96,6 +96,7 @@ namespace UnityEngine {
     public class MonoBehaviour : Behaviour {
         [NonSerialized] internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.coroutines.Remove(routine);
     }
 
     /// <summary>World positions: a parent makes the hierarchy, and children don't follow it.</summary>
