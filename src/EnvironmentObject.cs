@@ -76,13 +76,13 @@ public class EnvironmentObject : MonoBehaviour {
 
         if (PlacementEffect != null)
         {
-            var foo = PlacementEffect.GetComponent<ParticleSystem>();
-            var bar = foo.main;
+            var particles = PlacementEffect.GetComponent<ParticleSystem>();
+            var mainModule = particles.main;
             
             if (!isPlaceable)
-                bar.startColor = new Color(1, 0, 0, 1);
+                mainModule.startColor = Color.red;
             else
-                bar.startColor = new Color(0.2f, 0.3f, 1, 1);
+                mainModule.startColor = new Color(0.2f, 0.3f, 1, 1);
         }
     }
 	
