@@ -21,7 +21,7 @@ public class AudioPlayer : MonoBehaviour {
     /// </summary>
     private static float oneShotVolumes = 0.6f;
 
-    private AudioSource AmbientSouce;
+    private AudioSource AmbientSource;
     private AudioSource TransmissionSource;
     private AudioSource ReceiveSource;
     private AudioClip DeflectClip;
@@ -50,16 +50,16 @@ public class AudioPlayer : MonoBehaviour {
         // Keeps the sources alive across level loads so looping audio is not cut when the scene
         // changes.
         DontDestroyOnLoad(this);
-        AmbientSouce = GetComponent<AudioSource>();
+        AmbientSource = GetComponent<AudioSource>();
         // The clips are loaded and playback starts only when no AudioSource was already on the
         // object; an existing source is left as configured.
-        if (AmbientSouce == null) {
-            AmbientSouce = gameObject.AddComponent<AudioSource>();
+        if (AmbientSource == null) {
+            AmbientSource = gameObject.AddComponent<AudioSource>();
             // Resources.Load returns null for a missing clip, and the source then plays nothing.
             var clip = (AudioClip)Resources.Load("Sounds/" + AmbientClipName);
-            AmbientSouce.clip = clip;
-            AmbientSouce.loop = true;
-            AmbientSouce.Play();
+            AmbientSource.clip = clip;
+            AmbientSource.loop = true;
+            AmbientSource.Play();
         }
         if (TransmissionSource == null) {
             TransmissionSource = gameObject.AddComponent<AudioSource>();

@@ -67,9 +67,9 @@ public class Goal : MonoBehaviour {
         float maxTime = 2;
         // FirstOrDefault on a struct array yields a default LevelGoal with a null receiver when
         // this goal is not listed, leaving maxTime at 2.
-        var maxTimeFromResources = resources.receivers.FirstOrDefault(x => x.receiver == this);
-        if (maxTimeFromResources.receiver != null) {
-            maxTime = maxTimeFromResources.TargetTime;
+        var levelGoal = resources.receivers.FirstOrDefault(x => x.receiver == this);
+        if (levelGoal.receiver != null) {
+            maxTime = levelGoal.TargetTime;
         }
 
         // With timeReceived 1 and a target of 4, the slider shows 0.25.

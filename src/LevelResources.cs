@@ -138,14 +138,14 @@ public class LevelResources : MonoBehaviour {
         var buttonHeight = 200.0f;
 
         for (int i = 0; i < PlacementObjects.Count; i++) {
-            var obs = Instantiate(Resources.Load<GameObject>("Prefabs/EnvironmentObjectButton"));
+            var buttonObject = Instantiate(Resources.Load<GameObject>("Prefabs/EnvironmentObjectButton"));
 
             if(canvas != null) {
-                obs.transform.parent = canvas.gameObject.transform;
+                buttonObject.transform.parent = canvas.gameObject.transform;
             }
 
-            var controller = obs.GetComponent<ObjectSelectorButton>();
-            var rect = obs.GetComponent<RectTransform>();
+            var controller = buttonObject.GetComponent<ObjectSelectorButton>();
+            var rect = buttonObject.GetComponent<RectTransform>();
             if(controller != null)
                 controller.ObjectName = PlacementObjects[i].objectName;
             if(rect != null) {

@@ -3,15 +3,15 @@ using UnityEngine.UI;
 
 public class ObjectSelectorButton : MonoBehaviour
 {
-    Button b;
+    Button button;
     public string ObjectName;
     
     void Start ()
     {
-        b = GetComponent<Button>();
-        if (b != null)
+        button = GetComponent<Button>();
+        if (button != null)
         {
-            b.onClick.AddListener(ButtonClicked);
+            button.onClick.AddListener(ButtonClicked);
         }
 	}
 

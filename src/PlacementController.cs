@@ -19,20 +19,20 @@ public class PlacementController : MonoBehaviour {
     }
 
 	private void OnTriggerEnter(Collider other) {
-        var thisObj = other.gameObject.GetComponent<EnvironmentObject>();
+        var otherObject = other.gameObject.GetComponent<EnvironmentObject>();
         // The object being placed is excluded and duplicates are skipped, so each neighbour counts
         // once.
-        if (thisObj != null && thisObj != objectToPlace && !intersectingObjects.Contains(thisObj)) {
-            intersectingObjects.Add(thisObj);
+        if (otherObject != null && otherObject != objectToPlace && !intersectingObjects.Contains(otherObject)) {
+            intersectingObjects.Add(otherObject);
         }
         // Re-evaluated on every enter or exit, even for colliders with no EnvironmentObject.
         objectToPlace.UpdateIsPlaceable();
     }
 
     void OnTriggerExit(Collider other) {
-        var thisObj = other.gameObject.GetComponent<EnvironmentObject>();
-        if (thisObj != null && thisObj != objectToPlace && intersectingObjects.Contains(thisObj)) {
-            intersectingObjects.Remove(thisObj);
+        var otherObject = other.gameObject.GetComponent<EnvironmentObject>();
+        if (otherObject != null && otherObject != objectToPlace && intersectingObjects.Contains(otherObject)) {
+            intersectingObjects.Remove(otherObject);
         }
         objectToPlace.UpdateIsPlaceable();
     }

@@ -239,7 +239,7 @@ public class SignalSegment : MonoBehaviour
     /// <summary>
     /// The arrays must be the same length, because each point needs a direction.
     /// </summary>
-    public void Initialize(Transmitter transmitter, Vector3[] transmitterPos, Vector3[] transmitterDir, float speed)
+    public void Initialize(Transmitter transmitter, Vector3[] points, Vector3[] pointDirections, float speed)
     {
         emissionSpeed = speed;
         Transmitter = transmitter;
@@ -247,9 +247,9 @@ public class SignalSegment : MonoBehaviour
 
         if (segmentPath != null)
         {
-            directions.AddRange(transmitterDir);
-            segmentPath.positionCount = transmitterPos.Length;
-            segmentPath.SetPositions(transmitterPos);
+            directions.AddRange(pointDirections);
+            segmentPath.positionCount = points.Length;
+            segmentPath.SetPositions(points);
         }
     }
 
