@@ -43,7 +43,7 @@ public class Goal : MonoBehaviour {
         canvasRect = canvas.GetComponent<RectTransform>();
         // Each receiver spawns its own slider under the first Canvas found; a scene without a
         // Canvas throws here.
-        var sliderObject = Instantiate(GoalSlider, new Vector3(0f, 0f, 0f), Quaternion.identity, canvas.transform);
+        var sliderObject = Instantiate(GoalSlider, Vector3.zero, Quaternion.identity, canvas.transform);
         mySlider = sliderObject.GetComponent<Slider>();
 
         resources = FindObjectOfType<LevelResources>();

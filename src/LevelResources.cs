@@ -153,7 +153,7 @@ public class LevelResources : MonoBehaviour {
                 // 300, y 100.
                 rect.anchoredPosition = new Vector3((i + 0.5f) * buttonWidth, buttonHeight * 0.5f, 0);
                 rect.sizeDelta = new Vector2(buttonWidth, buttonHeight);
-                rect.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                rect.localScale = Vector3.one;
             }
         }
     }

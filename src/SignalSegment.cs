@@ -219,7 +219,7 @@ public class SignalSegment : MonoBehaviour
 
                 segmentPath.positionCount = firstPoints.Length;
                 segmentPath.SetPositions(firstPoints);
-                Debug.Log("Sppliting " + hitA.collider);
+                Debug.Log("Splitting " + hitA.collider);
                 // The new tail segment is created without setting IsEmitting. While this one is
                 // emitting, the tail part is the one still at the transmitter, so it takes over
                 // emitting and follows this one in the transmitter's list, and this head part starts

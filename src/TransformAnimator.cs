@@ -58,8 +58,7 @@ public class TransformAnimator : MonoBehaviour {
                 Mathf.Sin(currentStepTime * RotationAnimationSpeeds.y) * RotationAnimationAmounts.y, 
                 Mathf.Sin(currentStepTime * RotationAnimationSpeeds.z) * RotationAnimationAmounts.z);
 
-            var quat = Quaternion.Euler(EulerRotationValues);
-            transform.rotation = quat;
+            transform.rotation = Quaternion.Euler(EulerRotationValues);
         }
 
         TranslationValues = StartPosition + new Vector3(Mathf.Sin(currentStepTime * TranslationAnimationSpeeds.x) * TranslationAnimationAmounts.x,

@@ -16,9 +16,7 @@ public class Transmitter : MonoBehaviour {
 
         // Each press creates a new segment parented to this transmitter; the list keeps all of
         // them.
-        var prototype = Instantiate(SignalSegment.LinePrototype, transform);
-    
-        var seg = prototype.GetComponent<SignalSegment>();
+        var seg = Instantiate(SignalSegment.LinePrototype, transform).GetComponent<SignalSegment>();
         seg.Initialize(this, transform.forward, SIGNAL_SPEED);
 
         signals.Add(seg);
